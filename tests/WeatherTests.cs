@@ -137,6 +137,7 @@ namespace DotnetWeather.Tests
             Helper.CheckUpdateAvailable(true);
             Thread.Sleep(2000);
             Assert.Equal(new[] { "http://localhost/new", "http://localhost/old" }, File.ReadAllLines(log).OrderBy(line => line));
+            File.Delete(log);
         }
 
         [Fact]
