@@ -41,11 +41,14 @@ namespace DotnetWeather
             WebRequest wReqVariable = WebRequest.Create(url);
             wReqVariable.Credentials = CredentialCache.DefaultCredentials;
             // The cast assumes an HTTP or HTTPS address; network and HTTP errors surface as
-            // WebException, and the response, stream and reader are never closed here.
-            HttpWebResponse wResp = (HttpWebResponse)wReqVariable.GetResponse();
-            Stream dataStream = wResp.GetResponseStream();
-            StreamReader reader = new StreamReader(dataStream, encoding);
-            content = reader.ReadToEnd();
+            // WebException. The response, stream and reader are closed once read, so the
+            // connection goes back for the next request.
+            using (HttpWebResponse wResp = (HttpWebResponse)wReqVariable.GetResponse())
+            using (Stream dataStream = wResp.GetResponseStream())
+            using (StreamReader reader = new StreamReader(dataStream, encoding))
+            {
+                content = reader.ReadToEnd();
+            }
 
             return content;
         }

@@ -45,6 +45,9 @@ namespace DotnetWeather.Tests
                         served.TryGetValue(context.Request.Url.AbsolutePath, out body);
                     }
                     context.Response.StatusCode = body == null ? 404 : 200;
+                    // 像桩服务器一样以HTTP/1.0应答并关闭连接
+                    context.Response.ProtocolVersion = HttpVersion.Version10;
+                    context.Response.ContentLength64 = body == null ? 0 : body.Length;
                     context.Response.OutputStream.Write(body ?? new byte[0], 0, body == null ? 0 : body.Length);
                     context.Response.Close();
                 }
@@ -144,7 +147,11 @@ namespace DotnetWeather.Tests
         public void IsWebAvailable_TrueWhenThePageAnswersFalseWhenNothingListens()
         {
             Pages.Serve(ConstVar.getDotnetUrl(), "2999-01-01$");
-            Assert.True(Helper.IsWebAvailable());
+            // 三次多于每个主机两个连接的上限，连接不释放时第三次会超时
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(Helper.IsWebAvailable());
+            }
             Assert.False(Helper.IsWebAvailable("http://127.0.0.1:1/"));
         }
 
