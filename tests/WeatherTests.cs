@@ -47,9 +47,7 @@ namespace DotnetWeather.Tests
                     context.Response.StatusCode = body == null ? 404 : 200;
                     // 像桩服务器一样以HTTP/1.0应答并关闭连接
                     context.Response.ProtocolVersion = HttpVersion.Version10;
-                    context.Response.ContentLength64 = body == null ? 0 : body.Length;
-                    context.Response.OutputStream.Write(body ?? new byte[0], 0, body == null ? 0 : body.Length);
-                    context.Response.Close();
+                    context.Response.Close(body ?? new byte[0], true);
                 }
             }) { IsBackground = true }.Start();
         }
