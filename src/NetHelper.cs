@@ -38,12 +38,12 @@ namespace DotnetWeather
                 encoding = Encoding.GetEncoding(encode);
             }
 
-            WebRequest wReqVariable = WebRequest.Create(url);
-            wReqVariable.Credentials = CredentialCache.DefaultCredentials;
+            WebRequest wReq = WebRequest.Create(url);
+            wReq.Credentials = CredentialCache.DefaultCredentials;
             // The cast assumes an HTTP or HTTPS address; network and HTTP errors surface as
             // WebException. The response, stream and reader are closed once read, so the
             // connection goes back for the next request.
-            using (HttpWebResponse wResp = (HttpWebResponse)wReqVariable.GetResponse())
+            using (HttpWebResponse wResp = (HttpWebResponse)wReq.GetResponse())
             using (Stream dataStream = wResp.GetResponseStream())
             using (StreamReader reader = new StreamReader(dataStream, encoding))
             {
