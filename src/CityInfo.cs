@@ -20,8 +20,7 @@ namespace DotnetWeather
     {
         static string _GetIPAndAddress()
         {
-            string HTML = NetHelper.GetHTMLByUrl(ConstVar.ipUrl, "gb2312");
-            return HTML;
+            return NetHelper.GetHTMLByUrl(ConstVar.ipUrl, "gb2312");
         }
         /// <summary>
         /// 得到信息

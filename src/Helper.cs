@@ -101,8 +101,7 @@ namespace DotnetWeather
             bool isOk = true;
             try
             {
-                string url = webResourceAddress;
-                string str = NetHelper.GetHTMLByUrl(url);
+                NetHelper.GetHTMLByUrl(webResourceAddress);
                 isOk = true;
             }
             catch (WebException)
@@ -138,7 +137,6 @@ namespace DotnetWeather
         {
             string rootPath = GetAppPath();
             string configFilePath = rootPath + "DotnetWeather.exe.config";
-            bool isModified = false;
             XmlDocument doc = new XmlDocument();
             doc.Load(configFilePath);
             // Matches keys by lowercasing the stored key but not the argument, so a key passed
@@ -150,7 +148,6 @@ namespace DotnetWeather
                     if (xn.Attributes["key"].Value.ToLower() == key)
                     {
                         xn.Attributes["value"].Value = value;
-                        isModified = true;
                         break;
                     }
                 }
